@@ -424,7 +424,7 @@ public class BallSpawn : MonoBehaviour
         }
         else
         {
-            if (Gameplay.instance.bossLevelType == Gameplay.BossLevelType.LevelComplete)
+            if (Gameplay.instance.bossLevelType == Gameplay.BossLevelType.Normal)
             {
                 Instantiate(explosionPrefab, c.transform.position, Quaternion.identity);
             }
