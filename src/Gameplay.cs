@@ -229,9 +229,8 @@ public class Gameplay : MonoBehaviour
 
         s_highChallengeCompleted = PlayerPrefs.GetInt("HighChallengeCompleted", 0);
 
-        // Two coroutines are started here, and each one restarts itself, so the gift counter
-        // advances by 2 each real second while both run.
-        StartCoroutine(UpdateGiftTime());
+        // One coroutine is started here; it restarts itself, so the gift counter advances by 1
+        // each real second.
         StartCoroutine(UpdateGiftTime());
     }
 
