@@ -82,6 +82,13 @@ public class Panel_Restart : MonoBehaviour
         Gameplay.instance.ua.ShowRewardedAd();
     }
 
+    public void FastStart()
+    {
+        AUDIO_PlayOneShot(m_eventUI_Tap, m_soundUI_Tap);
+        Gameplay.instance.ua.adReward = UnityAds.AdReward.FastStart;
+        Gameplay.instance.ua.ShowRewardedAd();
+    }
+
     public void X2Powerup()
     {
         AUDIO_PlayOneShot(m_eventUI_Tap, m_soundUI_Tap);

@@ -1,0 +1,30 @@
+using UnityEngine;
+
+/// <summary>
+/// An item of the level. A ball that takes it counts it toward the level and the streak; the
+/// last one starts the level-complete sequence, which waits for that ball to drain.
+/// </summary>
+public class Collectible : MonoBehaviour
+{
+    public void OnTriggerEnter2D(Collider2D collision)
+    {
+        if (collision.CompareTag("Ball") || collision.CompareTag("BallDuplicate"))
+        {
+            Gameplay.instance.currItemCount++;
+            Gameplay.instance.currDiamondsInARow++;
+
+            int items = Gameplay.instance.challengeLevel
+                ? Gameplay.instance.challenges[Gameplay.instance.currChallengeLevel - 1].items
+                : Gameplay.instance.levels[Gameplay.instance.currLevel - 1].items;
+            Gameplay.instance.itemCountText.text = (items - Gameplay.instance.currItemCount).ToString();
+
+            Destroy(gameObject);
+
+            // Runs on Gameplay, so removing this item does not stop it.
+            if (Gameplay.instance.currItemCount == items)
+            {
+                Gameplay.instance.BSShowLevelCompleteWrapper(collision.gameObject);
+            }
+        }
+    }
+}
