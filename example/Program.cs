@@ -23,6 +23,7 @@ public static class Host
     public static void Start()
     {
         Time.timeScale = 1f;
+        FMODUnity.RuntimeManager.MuteAllEvents(false);
         SceneManager.Register("Main", MainScene.Build);
         Engine.LoadScene("Main");
         Engine.Frame();
