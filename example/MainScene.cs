@@ -347,7 +347,7 @@ public static class MainScene
         // main menu
         var menu = UI("MainMenu", canvas);
         mb.mainMenu = menu;
-        Add<UIScaler>(menu);
+        Add<UIScaler>(menu).ReferenceResolution = new Vector2(1080, 1920);
         mb.playButton = Btn("Button_Play", menu, mb.PlayButton);
         mb.challengeButton = Btn("Button_Challenges", menu, mb.OpenChallenges);
         gameplay.highLevelTextMainMenu = Txt("Text_HighLevel", menu);
