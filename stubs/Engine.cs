@@ -253,20 +253,16 @@ namespace UnityEngine
                 return;
             }
             var go = (GameObject)obj;
-            if (go.activeInHierarchy)
-            {
-                go.destroyed = true;
-                Deactivated(go);
-            }
+            if (go.activeInHierarchy) Deactivated(go);
             var all = new List<GameObject>();
             Walk(go, true, all);
+            if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
+            else RemoveRoot(go);
             foreach (var g in all)
             {
                 g.destroyed = true;
                 foreach (var comp in g.components) comp.destroyed = true;
             }
-            if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
-            else RemoveRoot(go);
         }
 
         static void RunDestroys()

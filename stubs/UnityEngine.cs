@@ -44,7 +44,17 @@ namespace UnityEngine
         internal bool inScene;
         bool active = true;
         public string tag = "Untagged";
-        public Transform transform { get; internal set; }
+        Transform transformRef;
+
+        public Transform transform
+        {
+            get
+            {
+                if (destroyed) throw new MissingReferenceException("The object of type 'GameObject' has been destroyed but you are still trying to access it.");
+                return transformRef;
+            }
+            internal set { transformRef = value; }
+        }
 
         public GameObject(string name)
         {
@@ -154,6 +164,11 @@ namespace UnityEngine
                 if (go.tag == tag) list.Add(go);
             return list.ToArray();
         }
+    }
+
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
     }
 
     public class Component : Object
