@@ -1,5 +1,6 @@
 // The start: does the engine's part. Builds the scene "Main", runs it to the main menu, then reads
-// commands from standard input, one a line, until the input ends ('#' starts a comment).
+// commands from standard input, one a line, until the input ends (a word that begins with '#'
+// starts a comment).
 using System;
 using System.Collections;
 using System.Globalization;
@@ -32,9 +33,7 @@ public static class Host
     /// <summary>Runs one command; false after quit.</summary>
     public static bool Execute(string line)
     {
-        int hash = line.IndexOf('#');
-        if (hash >= 0) line = line.Substring(0, hash);
-        var words = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+        var words = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries).TakeWhile(w => !w.StartsWith("#")).ToArray();
         if (words.Length == 0) return true;
         Console.WriteLine("> " + string.Join(" ", words));
         switch (words[0])
