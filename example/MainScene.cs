@@ -131,7 +131,8 @@ public static class MainScene
         for (int n = 1; n <= 50; n++)
         {
             int items = layoutItems.ContainsKey(n) ? layoutItems[n] : 4 + n;
-            int turns = 1 + (n - 1) / 10;
+            // A hand-placed layout is placed as one turn, so no batch follows it.
+            int turns = layoutItems.ContainsKey(n) ? 1 : 1 + (n - 1) / 10;
             var batches = Each(turns, t => items / turns + (t < items % turns ? 1 : 0));
             gameplay.levels.Add(new Gameplay.Levels(items, 3 + n / 10, batches));
         }
