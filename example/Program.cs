@@ -52,7 +52,7 @@ public static class Host
                 break;
             case "show": Show(words); break;
             case "find":
-                foreach (var go in GameObject.FindGameObjectsWithTag(words[1])) Console.WriteLine(PathOf(go));
+                foreach (var go in GameObject.FindGameObjectsWithTag(words[1])) Console.WriteLine(Engine.PathOf(go));
                 break;
             default: Console.WriteLine("unknown command: " + words[0]); break;
         }
@@ -74,15 +74,6 @@ public static class Host
             level = found.transform.Cast<Transform>().Select(t => t.gameObject);
         }
         return found;
-    }
-
-    public static string PathOf(GameObject go)
-    {
-        var t = go.transform;
-        var siblings = t.parent != null ? t.parent.Cast<Transform>().Select(x => x.gameObject) : Engine.SceneObjects(true).Where(g => g.transform.parent == null);
-        int index = siblings.Where(g => g.name == go.name).ToList().IndexOf(go);
-        string name = index > 0 ? go.name + "#" + index : go.name;
-        return t.parent != null ? PathOf(t.parent.gameObject) + "/" + name : name;
     }
 
     static GameObject Require(string path)
@@ -131,7 +122,7 @@ public static class Host
                 }
             return;
         }
-        Console.WriteLine(PathOf(go) + ": " + (go.activeInHierarchy ? "active" : go.activeSelf ? "active, parent inactive" : "inactive")
+        Console.WriteLine(Engine.PathOf(go) + ": " + (go.activeInHierarchy ? "active" : go.activeSelf ? "active, parent inactive" : "inactive")
                           + ", tag " + go.tag + ", position " + go.transform.position + ", scale " + go.transform.localScale);
         var text = go.GetComponent<Text>();
         if (text != null) Console.WriteLine("  Text \"" + text.text + "\" alpha " + text.alpha);

@@ -21,16 +21,7 @@ public class ES2AutoSaveManager : MonoBehaviour
                 foreach (var f in b.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
                     if (f.Name.StartsWith("s_"))
                         yield return new KeyValuePair<string, KeyValuePair<MonoBehaviour, FieldInfo>>(
-                            PathOf(go.transform) + "\t" + b.GetType().Name + "\t" + f.Name, new KeyValuePair<MonoBehaviour, FieldInfo>(b, f));
-    }
-
-    static string PathOf(Transform t)
-    {
-        string name = t.name;
-        var siblings = t.parent != null ? t.parent.Cast<Transform>().Select(x => x.gameObject) : Engine.SceneObjects(true).Where(g => g.transform.parent == null);
-        int index = siblings.Where(g => g.name == t.name).ToList().IndexOf(t.gameObject);
-        if (index > 0) name += "#" + index;
-        return t.parent != null ? PathOf(t.parent) + "/" + name : name;
+                            Engine.PathOf(go) + "\t" + b.GetType().Name + "\t" + f.Name, new KeyValuePair<MonoBehaviour, FieldInfo>(b, f));
     }
 
     public void Save()

@@ -79,6 +79,16 @@ namespace UnityEngine
             foreach (var c in go.transform.children) Walk(c.gameObject, includeInactive, list);
         }
 
+        /// <summary>Names from a scene root separated by '/'; Name#2 is the third object of that name among its siblings.</summary>
+        public static string PathOf(GameObject go)
+        {
+            var t = go.transform;
+            var siblings = t.parent != null ? t.parent.children.ConvertAll(c => c.gameObject) : roots;
+            int index = siblings.FindAll(g => g.name == go.name).IndexOf(go);
+            string name = index > 0 ? go.name + "#" + index : go.name;
+            return t.parent != null ? PathOf(t.parent.gameObject) + "/" + name : name;
+        }
+
         static List<MonoBehaviour> Behaviours(IEnumerable<GameObject> objects)
         {
             var list = new List<MonoBehaviour>();

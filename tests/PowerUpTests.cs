@@ -18,11 +18,11 @@ public class PowerUpTests
         Game.G.maxItemCount = 0;
         Game.G.currItemCount = Game.G.levels[level - 1].items - items.Length;
         var output = "";
-        foreach (var item in items) output += game.Run("hit Ball(Clone) " + Host.PathOf(item));
+        foreach (var item in items) output += game.Run("hit Ball(Clone) " + Engine.PathOf(item));
         return output + game.Run(Drain, "wait " + wait);
     }
 
-    static void DrainOne(Game game, GameObject ball) => game.Run("hit Board/Drain " + Host.PathOf(ball), "wait 0.5");
+    static void DrainOne(Game game, GameObject ball) => game.Run("hit Board/Drain " + Engine.PathOf(ball), "wait 0.5");
 
     static void X2()   // as the ad's reward
     {
@@ -294,7 +294,7 @@ public class PowerUpTests
         Finish(game, 10, 3);   // cherries from level 11
         var cherry = GameObject.FindWithTag("Cherry");
         var at = cherry.transform.position;
-        Assert.Contains("FMOD: event:/Cherry/Cherry", game.Run("hit Ball(Clone) " + Host.PathOf(cherry), "wait 0.05"));
+        Assert.Contains("FMOD: event:/Cherry/Cherry", game.Run("hit Ball(Clone) " + Engine.PathOf(cherry), "wait 0.05"));
         Assert.False(cherry);
         Assert.Equal(1, Game.G.s_currCherryCount);
         Assert.Equal("1", Text("Canvas/HUD/Cherries/Text_Cherries"));
