@@ -36,6 +36,13 @@ public static class Host
         var words = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries).TakeWhile(w => !w.StartsWith("#")).ToArray();
         if (words.Length == 0) return true;
         Console.WriteLine("> " + string.Join(" ", words));
+        try { return Run(words); }
+        catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException) { Console.WriteLine("bad command: " + e.Message); }
+        return true;
+    }
+
+    static bool Run(string[] words)
+    {
         switch (words[0])
         {
             case "wait": Engine.Run(float.Parse(words[1], CultureInfo.InvariantCulture)); break;

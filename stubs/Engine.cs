@@ -113,13 +113,13 @@ namespace UnityEngine
             }
             if (m == null) return false;
             var ps = m.GetParameters();
-            object[] callArgs = ps.Length == 0 ? null : new object[] { args != null && args.Length > 0 ? Convert(args[0], ps[0].ParameterType) : null };
             try
             {
+                object[] callArgs = ps.Length == 0 ? null : new object[] { args != null && args.Length > 0 ? Convert(args[0], ps[0].ParameterType) : null };
                 object result = m.Invoke(b, callArgs);
                 if (result is IEnumerator e) StartCoroutine(b, e);
             }
-            catch (TargetInvocationException ex) { LogException(ex.InnerException); }
+            catch (Exception ex) { LogException(ex is TargetInvocationException ? ex.InnerException : ex); }
             return true;
         }
 
