@@ -547,7 +547,8 @@ public static class MainScene
         // settings
         var settings = UI("Panel_Settings", canvas, false);
         mb.settingsPanel = settings;
-        var audio = Btn("Button_Audio", settings, null);
+        // On the main menu, so its Update applies the saved AudioOn pref from the first frame.
+        var audio = Btn("Button_Audio", menu, null);
         var audioButton = Add<Button_Audio>(audio);
         audioButton.audioOn = Spr("AudioOn");
         audioButton.audioOff = Spr("AudioOff");

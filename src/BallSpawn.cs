@@ -150,9 +150,9 @@ public class BallSpawn : MonoBehaviour
             SpawnBallHelper(ballInstance);
         }
 
-        // The mega ball flag is consumed by the next spawn, whichever branch ran; it scales
-        // ballInstance even when no new ball was made.
-        if (megaBall)
+        // The mega ball flag is consumed by the next spawn that still has its ball; on the last
+        // ball it stays set for Gameplay.LastBallWarning.
+        if (megaBall && ballInstance != null)
         {
             ballInstance.transform.localScale = ballPrefab.transform.localScale * 1.75f;
             megaBall = false;
@@ -638,6 +638,8 @@ public class BallSpawn : MonoBehaviour
             if (Gameplay.instance.currLevel >= 50)
             {
                 Gameplay.instance.gameWinText.SetActive(true);
+                PlayerPrefs.SetInt("LastGameHighestLevel", Gameplay.instance.currLevel);
+                GameObject.Find("ES2 Auto Save Manager").GetComponent<ES2AutoSaveManager>().Save();
                 yield return new WaitForSeconds(2.0f);
                 Time.timeScale = 0;
                 UnityEngine.SceneManagement.SceneManager.LoadScene(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);

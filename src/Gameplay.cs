@@ -263,11 +263,12 @@ public class Gameplay : MonoBehaviour
             StartCoroutine(DiamondsInARowAnim());
         }
 
-        // The streak window is a repeating 1.5 s timer, not one measured from the first pickup;
-        // the count itself is reset only by DiamondsInARowAnim.
+        // The streak window runs from the last pickup (Collectible resets the timer); when it runs
+        // out, the count starts again.
         if (currTimeDiamondsInARow > maxTimeDiamondsInARow)
         {
             currTimeDiamondsInARow = 0f;
+            currDiamondsInARow = 0;
         }
 
         //x2 powerups time

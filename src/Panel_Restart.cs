@@ -56,9 +56,9 @@ public class Panel_Restart : MonoBehaviour
         Time.timeScale = 1f;
         if (Gameplay.instance.s_fastStart)
         {
-            // Fast start resumes at 60% of the best level, rounded down. For example, a best of 17
-            // gives level 10, and no saved best gives 0.
-            int no = Mathf.FloorToInt(0.6f * PlayerPrefs.GetInt("HighestLevel", 0));
+            // Fast start resumes at 60% of the best level, rounded down, and never below level 1.
+            // For example, a best of 17 gives level 10, and a best of 1 or none gives level 1.
+            int no = Mathf.Max(1, Mathf.FloorToInt(0.6f * PlayerPrefs.GetInt("HighestLevel", 0)));
             yield return StartCoroutine(Gameplay.instance.StartNewLevel(no));
         }
         else

@@ -33,7 +33,7 @@ public class ScrollSnap : MonoBehaviour
             smoothValue = scrollBar.value;
             // The bar moves one step beyond the nearest step, in the direction of the offset. For
             // example, with 5 steps and value 0.55, the nearest step is 0.5, so the target is
-            // 0.75. A value sitting exactly on a step reuses the previous finalValue.
+            // 0.75. A value sitting exactly on a step targets that step.
             if (smoothValue > 1f / (steps - 1) * Mathf.RoundToInt(smoothValue * (steps - 1)))
             {
                 finalValue = (Mathf.RoundToInt(smoothValue * (steps - 1)) + 1) / ((float)steps - 1);
@@ -42,6 +42,10 @@ public class ScrollSnap : MonoBehaviour
             else if (smoothValue < 1f / (steps - 1) * Mathf.RoundToInt(smoothValue * (steps - 1)))
             {
                 finalValue = (Mathf.RoundToInt(smoothValue * (steps - 1)) - 1) / ((float)steps - 1);
+            }
+            else
+            {
+                finalValue = smoothValue;
             }
             // ignoretimescale lets the snap run while the game is paused.
             iTween.ValueTo(gameObject, iTween.Hash("from", (smoothValue), "to", (finalValue), "time", snapTime, "onupdatetarget", gameObject, "onupdate", "SmoothValue", "easetype", iTween.EaseType.easeOutQuad, "ignoretimescale", true));

@@ -70,6 +70,7 @@ namespace UnityEngine
 
     public static class Mathf
     {
+        public static int Max(int a, int b) { return a > b ? a : b; }
         public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
         public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }

@@ -176,6 +176,17 @@ public class BallTests
     }
 
     [Fact]
+    public void FastStart_NeverGoesBelowLevelOne()
+    {
+        using var game = new Game(prepare: () => PlayerPrefs.SetInt("HighestLevel", 1));
+        game.Play();
+        LoseLast(game);
+        game.Run("click " + Restart + "Button_FastStart", "click " + Restart + "Button_Restart", "wait 1");
+        Assert.Equal("Stage 1", Text("Canvas/HUD/LevelInfo/Text_Level"));
+        Assert.Equal(1, Game.Count("Ball"));
+    }
+
+    [Fact]
     public void HomeButton_ReloadsTheSceneToTheMenu()
     {
         using var game = new Game();

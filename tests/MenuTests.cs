@@ -139,25 +139,25 @@ public class MenuTests
     public void AudioButton_MutesAndUnmutes()
     {
         using var game = new Game();
-        var icon = Game.Get<Image>("Canvas/Panel_Settings/Button_Audio/Icon");
-        game.Run("click Canvas/BottomRow/Button_Settings", "click Canvas/Panel_Settings/Button_Audio", "wait 0.1");
+        var icon = Game.Get<Image>("Canvas/MainMenu/Button_Audio/Icon");
+        game.Run("click Canvas/MainMenu/Button_Audio", "wait 0.1");
         Assert.Equal(0, PlayerPrefs.GetInt("AudioOn", 1));
         Assert.Equal("AudioOff", icon.sprite.name);
         Assert.DoesNotContain("FMOD:", game.Run("click Canvas/BottomRow/Button_Shop"));
 
-        game.Run("click Canvas/BottomRow/Button_Settings", "click Canvas/Panel_Settings/Button_Audio", "wait 0.1");
+        game.Run("click Canvas/MainMenu/Button_Audio", "wait 0.1");
         Assert.Equal(1, PlayerPrefs.GetInt("AudioOn", 0));
         Assert.Equal("AudioOn", icon.sprite.name);
-        Assert.Contains("FMOD: event:/MenuButtons/UI_Close", game.Run("click Canvas/Panel_Settings/Button_Close"));
+        Assert.Contains("FMOD: event:/MenuButtons/UI_Close", game.Run("click Canvas/Panel_Shop/Button_Close"));
     }
 
     [Fact]
-    public void AudioIcon_FollowsTheSavedPreference()
+    public void SavedSoundOff_IsAppliedFromLaunch()
     {
         using var game = new Game(prepare: () => PlayerPrefs.SetInt("AudioOn", 0));
-        game.Run("click Canvas/BottomRow/Button_Settings", "wait 0.1");
-        Assert.Equal("AudioOff", Game.Get<Image>("Canvas/Panel_Settings/Button_Audio/Icon").sprite.name);
-        Assert.DoesNotContain("FMOD:", game.Run("click Canvas/Panel_Settings/Button_Close"));
+        game.Run("wait 0.1");
+        Assert.Equal("AudioOff", Game.Get<Image>("Canvas/MainMenu/Button_Audio/Icon").sprite.name);
+        Assert.DoesNotContain("FMOD:", game.Run("click Canvas/MainMenu/Button_Play", "wait 3"));
     }
 
     [Fact]

@@ -230,7 +230,7 @@ public class PlayTests
     {
         using var game = new Game(seed: 7);
         game.Play();
-        for (int i = 0; i < 4; i++) game.Run("hit Ball(Clone) Collectible(Clone)");
+        for (int i = 0; i < 4; i++) game.Run("wait 1", "hit Ball(Clone) Collectible(Clone)");   // each within 1.5 s of the last
         Assert.Equal("1", Text("Canvas/HUD/Text_Items"));
         game.Run("wait 0.1");
         Assert.True(Active("Canvas/Banner_Streak"));
@@ -255,9 +255,10 @@ public class PlayTests
     {
         using var game = new Game(prepare: () => PlayerPrefs.SetInt("HighestLevel", 12));
         game.Play();
-        for (int i = 0; i < 3; i++) game.Run("hit Ball(Clone) Collectible(Clone)", "wait 1");
+        for (int i = 0; i < 4; i++) game.Run("wait 2", "hit Ball(Clone) Collectible(Clone)");   // no streak: the window runs out
+        game.Run("wait 0.1");
         Assert.False(Active("Canvas/Banner_Streak"));
-        game.Run("hit Ball(Clone) Collectible(Clone)", "hit Ball(Clone) Collectible(Clone)", "wait 3");
+        game.Run("hit Ball(Clone) Collectible(Clone)", "wait 3");
         Assert.Equal("Stage 1", Text("Canvas/HUD/LevelInfo/Text_Level"));
         game.Run("hit Board/Drain Ball(Clone)", "wait 1");
         Assert.Equal("Stage 2", Text("Canvas/HUD/LevelInfo/Text_Level"));

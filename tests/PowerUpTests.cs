@@ -106,7 +106,7 @@ public class PowerUpTests
         Game.G.ballCount = 1;
         Drop(Kind.MegaBall);
         Take(game, Kind.MegaBall);
-        game.Run(Drain, "wait 3");   // the last-ball warning, then the last ball
+        Assert.DoesNotContain("Exception", game.Run(Drain, "wait 3"));   // the last-ball warning, then the last ball
         Assert.Equal(0.7f, Game.Find("Ball(Clone)").transform.localScale.x, 3);
     }
 
@@ -354,6 +354,7 @@ public class PowerUpTests
         Finish(game, 49, 5);
         Assert.Equal("Stage 50", Text("Canvas/HUD/LevelInfo/Text_Level"));
         var before = Game.G;
+        Game.G.s_currCherryCount = 321;
         Finish(game, 50, 6);
         Assert.True(Active("Canvas/Banner_GameWin"));
         game.Run("wait 2.5");
@@ -361,5 +362,7 @@ public class PowerUpTests
         Assert.True(Active("Canvas/MainMenu"));
         Assert.Equal(0f, Time.timeScale);
         Assert.Equal("50", Text("Canvas/MainMenu/Text_HighLevel"));
+        Assert.Equal("50/50", Text("Canvas/MainMenu/Text_Stage"));
+        Assert.Equal("321", Text("Canvas/MainMenu/Text_Cherries"));
     }
 }

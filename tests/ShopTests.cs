@@ -224,6 +224,10 @@ public class ShopTests
         Assert.Equal(TabOn, Game.Get<Image>(Shop + "Tabs/Tab4").color);
         foreach (var tab in new[] { "Tab1", "Tab2", "Tab3", "Tab5" })
             Assert.Equal(TabOff, Game.Get<Image>(Shop + "Tabs/" + tab).color);
+
+        bar.value = 1f;   // released on a step: that step
+        game.Run("press", "release", "wait 0.5");
+        Assert.Equal(1f, bar.value, 3);
     }
 
     [Fact]
