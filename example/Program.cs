@@ -101,8 +101,17 @@ public static class Host
         else button.onClick.Invoke();
     }
 
+    // What an animation event or event trigger calls in this scene; send reaches nothing else.
+    static readonly string[] Sendable = { "OnTapDown", "OnTapUp", "SetMainMenuActive", "ShowLevelStartAnim",
+                                          "FlipperUpAnim", "FlipperDownAnim", "DisableBar", "SmoothValue" };
+
     static void Send(string[] words)
     {
+        if (!Sendable.Contains(words[2]))
+        {
+            Console.WriteLine("not sendable: " + words[2] + " (send reaches " + string.Join(", ", Sendable) + ")");
+            return;
+        }
         var go = Require(words[1]);
         if (go == null) return;
         object arg = null;
@@ -130,7 +139,8 @@ public static class Host
             return;
         }
         Console.WriteLine(Engine.PathOf(go) + ": " + (go.activeInHierarchy ? "active" : go.activeSelf ? "active, parent inactive" : "inactive")
-                          + ", tag " + go.tag + ", position " + go.transform.position + ", scale " + go.transform.localScale);
+                          + ", tag " + go.tag + ", position " + go.transform.position + ", scale " + go.transform.localScale
+                          + (go.transform is RectTransform rect ? ", sizeDelta " + rect.sizeDelta : ""));
         var text = go.GetComponent<Text>();
         if (text != null) Console.WriteLine("  Text \"" + text.text + "\" alpha " + text.alpha);
         var image = go.GetComponent<Image>();

@@ -15,7 +15,7 @@ namespace UnityEngine.Advertisements
     public static class Advertisement
     {
         /// <summary>Tests: the result the next Show reports; it goes back to Finished after it.</summary>
-        public static ShowResult nextResult = ShowResult.Finished;
+        internal static ShowResult nextResult = ShowResult.Finished;
 
         public static bool IsReady(string placementId) { return true; }
 
