@@ -330,7 +330,7 @@ public static class MainScene
         gameplay.mirrorPin = Pin("MirrorPin", 0.8f, true);
         gameplay.mirrorPin.SetActive(false);
         gameplay.flipperPart = Each(2, i => Sprite("FlipperPart", gameplay.mainPin.transform.parent.gameObject, "FlipperPart_Normal").gameObject);
-        gameplay.flipperPartMirror = Each(2, i => Sprite("FlipperPart", gameplay.mirrorPin.transform.parent.gameObject, "FlipperPart_Normal").gameObject);
+        gameplay.flipperPartMirror = Each(2, i => Sprite("FlipperPart", gameplay.mirrorPin, "FlipperPart_Normal").gameObject);
 
         // ---- the canvas ----
         var canvas = UI("Canvas", null);
