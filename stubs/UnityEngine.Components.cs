@@ -39,9 +39,9 @@ namespace UnityEngine
         public float angularVelocity;
         public float mass = 1f;
 
-        public void AddForceAtPosition(Vector2 force, Vector2 position, ForceMode2D mode = ForceMode2D.Force)
+        public void AddForceAtPosition(Vector2 force, Vector2 position, ForceMode2D mode)
         {
-            velocity += force / mass * (mode == ForceMode2D.Impulse ? 1f : Time.deltaTime);
+            velocity += force / mass;
         }
     }
 
@@ -83,7 +83,6 @@ namespace UnityEngine
     {
         public float orthographicSize = 5f;
         public RenderTexture targetTexture;
-        public int renders;
 
         public static Camera main
         {
@@ -97,6 +96,6 @@ namespace UnityEngine
             return new Vector3(Screen.width / 2f + d.x * perUnit, Screen.height / 2f + d.y * perUnit, d.z);
         }
 
-        public void Render() { renders++; }
+        public void Render() { }
     }
 }
