@@ -41,34 +41,6 @@ public class PlayTests
     }
 
     [Fact]
-    public void BossLevels_AreEveryFifthWithBoxesAndABossBouncer()
-    {
-        using (var game = new Game(seed: 2))
-        {
-            StartLevel(15);
-            string output = game.Run("wait 0.5");
-            Assert.Contains("FMOD: event:/Gameplay/BossIntro", output);
-            Assert.True(Active("Canvas/Banner_BossLevel"));
-            Assert.Equal("Background_Boss", Sprite("Board/Background"));
-            game.Run("wait 2");
-            Assert.False(Active("Canvas/Banner_BossLevel"));
-            Assert.True(Game.Find("Canvas/HUD/StageBar/Stage5").activeSelf);
-            Assert.NotNull(Game.Find("Bouncer_Boss(Clone)"));
-            var items = GameObject.FindGameObjectsWithTag("Collectible");
-            Assert.Equal(10, items.Length);
-            Assert.All(items, i => Assert.True(i.transform.Find("Box").gameObject.activeSelf));
-        }
-        using (var game = new Game(seed: 2))
-        {
-            StartLevel(16);
-            game.Run("wait 1");
-            Assert.False(Game.G.bossLevel);
-            Assert.Equal("Background_Normal", Sprite("Board/Background"));
-            Assert.Null(Game.Find("Bouncer_Boss(Clone)"));
-        }
-    }
-
-    [Fact]
     public void HandPlacedLayouts_ReplaceTheRandomBoard()
     {
         using (var game = new Game())

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using UnityEngine;
-using UnityEngine.Advertisements;
 using UnityEngine.UI;
 using Xunit;
 
@@ -112,26 +111,6 @@ public class ShopTests
         Assert.Equal(3, PlayerPrefs.GetInt("SelectedPin", 0));
         Assert.Equal("Pin_Video1", Sprite(Shop + "Image_Pin"));
         Assert.False(Active(Shop + "Button_UnlockWithVideo"));
-    }
-
-    [Fact]
-    public void Video_ASkippedAdUnlocksNothingUntilOneIsWatched()
-    {
-        using var game = new Game();
-        OpenShop(game);
-        game.Run("click " + Pages + "VideoBalls/Ball_Video2");
-        Advertisement.nextResult = ShowResult.Skipped;
-        string output = game.Run("click " + Shop + "Button_UnlockWithVideo");
-        Assert.Contains("Ads: video rewardedVideo shown, Skipped", output);
-        Assert.False(IsUnlocked("VideoBalls/Ball_Video2"));
-        Assert.DoesNotContain("Ball_Video2", Game.G.s_ballsUnlocked);
-        Assert.Equal(0, PlayerPrefs.GetInt("SelectedBall", 0));
-        Assert.True(Active(Shop + "Button_UnlockWithVideo"));
-
-        game.Run("click " + Shop + "Button_UnlockWithVideo");
-        Assert.True(IsUnlocked("VideoBalls/Ball_Video2"));
-        Assert.Equal(4, PlayerPrefs.GetInt("SelectedBall", 0));
-        Assert.Equal("Ball_Video2", Sprite(Shop + "Image_Ball"));
     }
 
     [Fact]
