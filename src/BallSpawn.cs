@@ -725,6 +725,7 @@ public class BallSpawn : MonoBehaviour
             audioEvent = RuntimeManager.CreateInstance(audioName);
             audioEvent.set3DAttributes(RuntimeUtils.To3DAttributes(gameObject, null));
             audioEvent.start();
+            audioEvent.release();
         }
         else
         {

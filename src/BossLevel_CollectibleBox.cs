@@ -56,6 +56,7 @@ public class BossLevel_CollectibleBox : MonoBehaviour
             audioEvent = FMODUnity.RuntimeManager.CreateInstance(audioName);
             audioEvent.set3DAttributes(FMODUnity.RuntimeUtils.To3DAttributes(this.gameObject));
             audioEvent.start();
+            audioEvent.release();
         }
         else
         {

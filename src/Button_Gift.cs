@@ -172,6 +172,7 @@ public class Button_Gift : MonoBehaviour {
 			audioEvent = FMODUnity.RuntimeManager.CreateInstance(audioName);
 			audioEvent.set3DAttributes(RuntimeUtils.To3DAttributes(gameObject));
 			audioEvent.start();
+			audioEvent.release();
 		}
 		else
 		{

@@ -42,6 +42,7 @@ public class Button_PopUpClose : MonoBehaviour
             audioEvent = FMODUnity.RuntimeManager.CreateInstance(audioName);
             audioEvent.set3DAttributes(FMODUnity.RuntimeUtils.To3DAttributes(this.gameObject));
             audioEvent.start();
+            audioEvent.release();
         }
         else
         {

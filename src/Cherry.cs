@@ -46,6 +46,7 @@ public class Cherry : MonoBehaviour
             audioEvent = FMODUnity.RuntimeManager.CreateInstance(audioName);
             audioEvent.set3DAttributes(FMODUnity.RuntimeUtils.To3DAttributes(this.gameObject));
             audioEvent.start();
+            audioEvent.release();
         }
         else
         {

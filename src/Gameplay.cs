@@ -1398,6 +1398,7 @@ public class Gameplay : MonoBehaviour
             audioEvent = FMODUnity.RuntimeManager.CreateInstance(audioName);
             audioEvent.set3DAttributes(FMODUnity.RuntimeUtils.To3DAttributes(gameObject));
             audioEvent.start();
+            audioEvent.release();
         }
         else
         {

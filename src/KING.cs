@@ -95,6 +95,7 @@ public class KING : MonoBehaviour
 			audioEvent = FMODUnity.RuntimeManager.CreateInstance(audioName);
 			audioEvent.set3DAttributes(FMODUnity.RuntimeUtils.To3DAttributes(this.gameObject));
 			audioEvent.start();
+			audioEvent.release();
 		}
 		else
 		{

@@ -50,6 +50,7 @@ public class MainMenuFlipperAnim : MonoBehaviour {
 			audioEvent = FMODUnity.RuntimeManager.CreateInstance(audioName);
 			audioEvent.set3DAttributes(FMODUnity.RuntimeUtils.To3DAttributes(this.gameObject));
 			audioEvent.start();
+			audioEvent.release();
 		}
 		else
 		{

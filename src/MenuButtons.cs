@@ -234,6 +234,7 @@ public class MenuButtons : MonoBehaviour
 			audioEvent = FMODUnity.RuntimeManager.CreateInstance(audioName);
 			audioEvent.set3DAttributes(FMODUnity.RuntimeUtils.To3DAttributes(this.gameObject));
 			audioEvent.start();
+			audioEvent.release();
 		}
 		else
 		{

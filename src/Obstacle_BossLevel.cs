@@ -36,6 +36,7 @@ public class Obstacle_BossLevel : MonoBehaviour {
 			audioEvent = FMODUnity.RuntimeManager.CreateInstance(audioName);
 			audioEvent.set3DAttributes(FMODUnity.RuntimeUtils.To3DAttributes(this.gameObject));
 			audioEvent.start();
+			audioEvent.release();
 		}
 		else
 		{

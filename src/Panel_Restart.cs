@@ -161,6 +161,7 @@ public class Panel_Restart : MonoBehaviour
             audioEvent = FMODUnity.RuntimeManager.CreateInstance(audioName);
             audioEvent.set3DAttributes(FMODUnity.RuntimeUtils.To3DAttributes(gameObject));
             audioEvent.start();
+            audioEvent.release();
         }
         else
             Debug.LogWarning("AUDIO: Missing audio event!", this);

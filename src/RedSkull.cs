@@ -64,6 +64,7 @@ public class RedSkull : MonoBehaviour
             audioEvent = FMODUnity.RuntimeManager.CreateInstance(audioName);
             audioEvent.set3DAttributes(FMODUnity.RuntimeUtils.To3DAttributes(gameObject));
             audioEvent.start();
+            audioEvent.release();
         }
         else
             Debug.LogWarning("AUDIO: Missing audio event!", this);

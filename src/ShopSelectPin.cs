@@ -201,6 +201,7 @@ public class ShopSelectPin : MonoBehaviour
             audioEvent = RuntimeManager.CreateInstance(audioName);
             audioEvent.set3DAttributes(RuntimeUtils.To3DAttributes(gameObject));
             audioEvent.start();
+            audioEvent.release();
         }
         else
         {

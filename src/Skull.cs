@@ -65,6 +65,7 @@ public class Skull : MonoBehaviour
             audioEvent = RuntimeManager.CreateInstance(audioName);
             audioEvent.set3DAttributes(RuntimeUtils.To3DAttributes(gameObject));
             audioEvent.start();
+            audioEvent.release();
         }
         else
         {

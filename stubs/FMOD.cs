@@ -1,6 +1,8 @@
 // Stand-in for FMOD Studio's Unity integration (FMOD, FMOD.Studio, FMODUnity): an event instance
-// prints one line naming its event and where it plays when started, unless all events are muted.
+// prints one line naming its event and where it plays when started, unless all events are muted;
+// the runtime keeps each created instance until it is released.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace FMOD
@@ -16,6 +18,7 @@ namespace FMOD.Studio
     public struct EventInstance
     {
         internal string path;
+        internal int handle;
         internal ATTRIBUTES_3D attributes;
 
         public void set3DAttributes(ATTRIBUTES_3D attributes) { this.attributes = attributes; }
@@ -24,6 +27,8 @@ namespace FMOD.Studio
         {
             if (!FMODUnity.RuntimeManager.muted) Console.WriteLine("FMOD: " + path + " at " + attributes.position);
         }
+
+        public void release() { FMODUnity.RuntimeManager.instances.Remove(handle); }
     }
 }
 
@@ -36,7 +41,15 @@ namespace FMODUnity
     public static class RuntimeManager
     {
         internal static bool muted;
-        public static FMOD.Studio.EventInstance CreateInstance(string path) { return new FMOD.Studio.EventInstance { path = path }; }
+        /// <summary>The handles of the instances created and not yet released.</summary>
+        internal static readonly HashSet<int> instances = new HashSet<int>();
+        static int lastHandle;
+
+        public static FMOD.Studio.EventInstance CreateInstance(string path)
+        {
+            instances.Add(++lastHandle);
+            return new FMOD.Studio.EventInstance { path = path, handle = lastHandle };
+        }
         public static void MuteAllEvents(bool muted) { RuntimeManager.muted = muted; }
     }
 

@@ -168,6 +168,7 @@ public class PlayTests
         var pin = Game.Get<Rigidbody2D>("SpritesFG/MainPin/Pin");
         Assert.Equal("Pin_Cherry1", Sprite("SpritesFG/MainPin/Pin"));
         Assert.Contains("FMOD: event:/PinMovement/Flip", game.Run("tap"));
+        Assert.Empty(FMODUnity.RuntimeManager.instances);   // each sound's instance is released once started
         Assert.True(pin.velocity.y > 0);
         pin.velocity = Vector2.zero;
         string output = game.Run("press", "wait 0.5");

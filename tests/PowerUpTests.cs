@@ -71,6 +71,7 @@ public class PowerUpTests
         Game.G.ballCount = 10;
         Drop(Kind.ExtraBall);
         Assert.Contains("FMOD: event:/PowerUps/ExtraBalls", Take(game, Kind.ExtraBall));
+        Assert.Empty(FMODUnity.RuntimeManager.instances);
         game.Run("wait 1");
         Assert.Equal(3, Game.Count("BallDuplicate"));
         foreach (var extra in GameObject.FindGameObjectsWithTag("BallDuplicate")) DrainOne(game, extra);
@@ -248,6 +249,7 @@ public class PowerUpTests
         Assert.Contains("FMOD: event:/BossLevel_CollectibleBox/BossBox", game.Run("hit Ball(Clone) Collectible_Boss(Clone)/Box", "wait 0.3"));
         Assert.False(Game.Find("Collectible_Boss(Clone)/Box").activeSelf);
         Assert.Contains("FMOD: event:/Obstacle_BossLevel/ObstacleBox", game.Run("hit Ball(Clone) Obstacle(Clone)"));
+        Assert.Empty(FMODUnity.RuntimeManager.instances);
 
         output = Finish(game, 15, 8);
         Assert.Contains("FMOD: event:/BallSpawn/BossEnd", output);
@@ -295,6 +297,7 @@ public class PowerUpTests
         var cherry = GameObject.FindWithTag("Cherry");
         var at = cherry.transform.position;
         Assert.Contains("FMOD: event:/Cherry/Cherry", game.Run("hit Ball(Clone) " + Engine.PathOf(cherry), "wait 0.05"));
+        Assert.Empty(FMODUnity.RuntimeManager.instances);
         Assert.False(cherry);
         Assert.Equal(1, Game.G.s_currCherryCount);
         Assert.Equal("1", Text("Canvas/HUD/Cherries/Text_Cherries"));
@@ -313,6 +316,7 @@ public class PowerUpTests
         var ball = Game.Find("Ball(Clone)");
         var bouncer = Game.Find("Board/StaticSpawned/Bouncer_Boss(Clone)");
         Assert.Contains("FMOD: event:/Bouncer/Bounce", game.Run("hit Ball(Clone) Board/StaticSpawned/Bouncer_Boss(Clone)"));
+        Assert.Empty(FMODUnity.RuntimeManager.instances);
         var away = (Vector2)(ball.transform.position - bouncer.transform.position);
         Assert.Equal((away.normalized * 8).ToString(), ball.GetComponent<Rigidbody2D>().velocity.ToString());   // at bounceForce
         Assert.True(Active("Board/StaticSpawned/Bouncer_Boss(Clone)/Glow"));
