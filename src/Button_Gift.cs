@@ -26,6 +26,7 @@ public class Button_Gift : MonoBehaviour {
 	public Image image;
 
 	public float blinkTime = 0.5f;
+	bool blinking;
 
 	public Transform cherryMoveToTarget;
 
@@ -40,7 +41,7 @@ public class Button_Gift : MonoBehaviour {
 	
 	void Update () {
 		if (Gameplay.instance.s_currGiftTime >= Gameplay.instance.maxGiftTime) {
-			if (image.color == normalColor) {
+			if (image.color == normalColor && !blinking) {
 				StartCoroutine (Blink ());
 			}
 		} else {
@@ -66,12 +67,19 @@ public class Button_Gift : MonoBehaviour {
 		timeText.text = Mathf.FloorToInt(currentTimeLeft / 60).ToString("00") + ":" +(currentTimeLeft % 60).ToString("00");
 	}
 
+	// A blink stopped by the menu's deactivation may start again once the menu is back.
+	void OnDisable () {
+		blinking = false;
+	}
+
 	public IEnumerator Blink () {
 		// Realtime waits keep the blink running while the time scale is zero.
+		blinking = true;
 		yield return new WaitForSecondsRealtime (blinkTime);
 		image.color = activeColor;
 		yield return new WaitForSecondsRealtime (blinkTime);
 		image.color = normalColor;
+		blinking = false;
 
 	}
 

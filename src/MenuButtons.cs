@@ -49,6 +49,7 @@ public class MenuButtons : MonoBehaviour
     public GameObject selectionBox, selectionBoxInstance;
     public GameObject selectionCircle;
     public float blinkTime = 0.5f;
+    bool blinking;
 
     /// <summary>
     /// Captures the button scales before any tap shrinks them, so OnEnable can restore them.
@@ -68,17 +69,19 @@ public class MenuButtons : MonoBehaviour
     
     public IEnumerator Blink(Image input)
     {
+        blinking = true;
         yield return new WaitForSecondsRealtime(blinkTime);
         input.color = activeColor;
 
         yield return new WaitForSecondsRealtime(blinkTime);
         input.color = normalColor;
+        blinking = false;
     }
     
     void Update()
     {
         // Blinking powerups selector
-        if (Gameplay.instance.s_bossFightsWon >= 2 && powerUpsButton.color == normalColor && PlayerPrefs.GetInt("PowerUpsPageOpened", 0) == 0)
+        if (Gameplay.instance.s_bossFightsWon >= 2 && powerUpsButton.color == normalColor && !blinking && PlayerPrefs.GetInt("PowerUpsPageOpened", 0) == 0)
             StartCoroutine(Blink(powerUpsButton));
     }
 

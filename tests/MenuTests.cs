@@ -125,6 +125,7 @@ public class MenuTests
         Game.G.s_bossFightsWon = 2;
         game.Run("wait 0.6");
         Assert.Equal(active, button.color);
+        Assert.Single(Engine.coroutines, c => c.owner == Game.G.mb);   // one blink at a time
 
         game.Run("click Canvas/BottomRow/Button_Powerups", "click Canvas/Panel_Powerups/Button_Close", "wait 1.5");
         Assert.Equal(1, PlayerPrefs.GetInt("PowerUpsPageOpened"));
