@@ -12,6 +12,7 @@ public class PinMovement : MonoBehaviour
     public float forceTime = 1;
     public Transform forcePos;
     public Vector3 iniPos;
+    bool flipPressed;
 
     // AUDIO
     [Header("Audio Flip Sound")]
@@ -46,12 +47,20 @@ public class PinMovement : MonoBehaviour
         }
     }
 
+    // A press is caught each frame and spent by the next physics step, however many steps the
+    // frame has.
+    void Update()
+    {
+        if (Input.GetMouseButtonDown(0) && Time.timeScale > 0f) flipPressed = true;
+    }
+
     void FixedUpdate()
     {
         // Velocity is cleared before the impulse, so every flip gives the same kick whatever the
         // pin was doing. A zero timeScale blocks flips while paused.
-        if(Input.GetMouseButtonDown(0) && Time.timeScale>0f)
+        if(flipPressed && Time.timeScale>0f)
         {
+            flipPressed = false;
             rbody.velocity = Vector3.zero;
             rbody.angularVelocity = 0;
             rbody.AddForceAtPosition(Vector2.up * hitForce * rbody.mass, forcePos.position, ForceMode2D.Impulse);
