@@ -25,6 +25,7 @@ public class BallSpawn : MonoBehaviour
     public List<GameObject> letterPrefabs;
     public Transform spawnPoint;
     public GameObject ballInstance;
+    IEnumerator spawnBallRoutine;
     public GameObject explosionPrefab;
     public GameObject explosionPrefabBoss;
     public GameObject explosionPrefabPurple;
@@ -316,7 +317,7 @@ public class BallSpawn : MonoBehaviour
 
     public void SpawnBallWrapper()
     {
-        StartCoroutine(SpawnBall());
+        StartCoroutine(spawnBallRoutine = SpawnBall());
     }
 
     /// <summary>
@@ -383,7 +384,7 @@ public class BallSpawn : MonoBehaviour
                 // replacement.
                 if (GameObject.FindGameObjectsWithTag("Ball").Length == 1)
                 {
-                    StartCoroutine(SpawnBall());
+                    StartCoroutine(spawnBallRoutine = SpawnBall());
                 }
                 Destroy(collision.gameObject);
             }
@@ -456,7 +457,7 @@ public class BallSpawn : MonoBehaviour
     {
         ClearObjects();
         Gameplay.instance.tutorialObject.SetActive(false);
-        StopCoroutine(SpawnBall());
+        if (spawnBallRoutine != null) StopCoroutine(spawnBallRoutine);
 
         // Boss Completed
         if (Gameplay.instance.bossLevel && Gameplay.instance.challengeLevel)

@@ -41,8 +41,9 @@ public class BossLevel_CollectibleBox : MonoBehaviour
 		Instantiate (explosion, transform.position, Quaternion.identity);
 
 		GetComponent<SpriteRenderer> ().enabled = false;
-		// The sprite is hidden at once so the box looks gone while the explosion starts; the
-		// object is deactivated only after 0.2 seconds.
+		GetComponent<Collider2D> ().enabled = false;
+		// The sprite and collider are off at once so the box is gone, for a second ball too, while
+		// the explosion starts; the object is deactivated only after 0.2 seconds.
 		yield return new WaitForSeconds (0.2f);
 		gameObject.SetActive (false);
 	}

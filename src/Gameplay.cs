@@ -637,9 +637,7 @@ public class Gameplay : MonoBehaviour
                 else
                 if (bossLevelType == BossLevelType.Obstacles)
                 {
-                    // This position is read from bouncerList1 with an index drawn from
-                    // bouncerList2's count.
-                    bossBouncerInstance2 = Instantiate(bossObstacleBouncer, bouncerList1[i].transform.position, Quaternion.identity);
+                    bossBouncerInstance2 = Instantiate(bossObstacleBouncer, bouncerList2[i].transform.position, Quaternion.identity);
                     bouncerList2[i].SetActive(false);
                 }
             }
@@ -920,12 +918,12 @@ public class Gameplay : MonoBehaviour
             }
             else
             {
-                // From level 11 a random 1 to 7 cherries appear. The upper bound is re-rolled on
-                // every loop test, so the real count leans lower. Levels 6 to 10 have a 1-in-3
-                // chance of 1 or 2 cherries.
+                // From level 11 a random 1 to 7 cherries appear, drawn once. Levels 6 to 10 have a
+                // 1-in-3 chance of 1 or 2 cherries.
                 if (currLevel >= 11)
                 {
-                    for (int i = 0; i < UnityEngine.Random.Range(1, 8); i++)
+                    int noOfCherries = UnityEngine.Random.Range(1, 8);
+                    for (int i = 0; i < noOfCherries; i++)
                     {
                         Vector3 pos = new Vector3(UnityEngine.Random.Range(spawnArea.bounds.min.x, spawnArea.bounds.max.x),
                                              UnityEngine.Random.Range(spawnArea.bounds.min.y, spawnArea.bounds.max.y),
