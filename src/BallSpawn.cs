@@ -531,23 +531,23 @@ public class BallSpawn : MonoBehaviour
             {
                 if (Gameplay.instance.s_bossFightsWon >= 0 && Gameplay.instance.s_bossFightsWon < powerUpUnlockInts[0])
                 {
-                    xpBoost = 100.0f / (float)powerUpUnlockInts[0];
+                    xpBoost = 100.0f / powerUpUnlockInts[0];
                 }
                 else if (Gameplay.instance.s_bossFightsWon >= powerUpUnlockInts[0] && Gameplay.instance.s_bossFightsWon < powerUpUnlockInts[1])
                 {
-                    xpBoost = 100.0f / (float)(powerUpUnlockInts[1] - powerUpUnlockInts[0]);
+                    xpBoost = 100.0f / (powerUpUnlockInts[1] - powerUpUnlockInts[0]);
                 }
                 else if (Gameplay.instance.s_bossFightsWon >= powerUpUnlockInts[1] && Gameplay.instance.s_bossFightsWon < powerUpUnlockInts[2])
                 {
-                    xpBoost = 100.0f / (float)(powerUpUnlockInts[2] - powerUpUnlockInts[1]);
+                    xpBoost = 100.0f / (powerUpUnlockInts[2] - powerUpUnlockInts[1]);
                 }
                 else if (Gameplay.instance.s_bossFightsWon >= powerUpUnlockInts[2] && Gameplay.instance.s_bossFightsWon < powerUpUnlockInts[3])
                 {
-                    xpBoost = 100.0f / (float)(powerUpUnlockInts[3] - powerUpUnlockInts[2]);
+                    xpBoost = 100.0f / (powerUpUnlockInts[3] - powerUpUnlockInts[2]);
                 }
                 else if (Gameplay.instance.s_bossFightsWon >= powerUpUnlockInts[3] && Gameplay.instance.s_bossFightsWon < powerUpUnlockInts[4])
                 {
-                    xpBoost = 100.0f / (float)(powerUpUnlockInts[4] - powerUpUnlockInts[3]);
+                    xpBoost = 100.0f / (powerUpUnlockInts[4] - powerUpUnlockInts[3]);
                 }
 
                 // The bar is shown only while an unlock remains ahead.
@@ -724,7 +724,7 @@ public class BallSpawn : MonoBehaviour
         if (audioName.Length > 0)
         {
             audioEvent = RuntimeManager.CreateInstance(audioName);
-            audioEvent.set3DAttributes(RuntimeUtils.To3DAttributes(gameObject, null));
+            audioEvent.set3DAttributes(RuntimeUtils.To3DAttributes(gameObject));
             audioEvent.start();
             audioEvent.release();
         }

@@ -184,7 +184,7 @@ public class Button_Gift : MonoBehaviour {
 		}
 		else
 		{
-			Debug.LogWarning("AUDIO: Missing audio event!", (UnityEngine.Object)this);
+			Debug.LogWarning("AUDIO: Missing audio event!", this);
 		}
 	}
 }

@@ -494,11 +494,11 @@ public class Gameplay : MonoBehaviour
             {
                 // Larger batches spawn smaller items, 5% smaller per full ten beyond the first;
                 // e.g. 25 items gives (24/10)=2, so scale drops to 90%.
-                collectibleInstance.transform.localScale -= collectibleInstance.transform.localScale * Mathf.FloorToInt((float)((levels[currLevel - 1].spawnCollectiblesPerTurn[currSpawnCollectibleTurn] - 1) / 10)) * 0.05f;
+                collectibleInstance.transform.localScale -= collectibleInstance.transform.localScale * Mathf.FloorToInt((levels[currLevel - 1].spawnCollectiblesPerTurn[currSpawnCollectibleTurn] - 1) / 10) * 0.05f;
             }
             else
             {
-                collectibleInstance.transform.localScale -= collectibleInstance.transform.localScale * Mathf.FloorToInt((float)((challenges[currChallengeLevel - 1].items - 1) / 10)) * 0.05f;
+                collectibleInstance.transform.localScale -= collectibleInstance.transform.localScale * Mathf.FloorToInt((challenges[currChallengeLevel - 1].items - 1) / 10) * 0.05f;
             }
             // Items fade in from transparent over 0.2 s.
             iTween.FadeFrom(collectibleInstance, 0, 0.2f);
