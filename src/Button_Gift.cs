@@ -121,7 +121,6 @@ public class Button_Gift : MonoBehaviour {
 	public IEnumerator GiveCherries (int count) {
 
 
-		Transform canvas = GameObject.Find ("Canvas").transform;
 		// One cherry per 0.01 s of real time, so the count also sets how long this step takes.
 		for (int c = 0; c < count; c++) {
 

@@ -382,7 +382,6 @@ public class Gameplay : MonoBehaviour
             // and the loop has no upper bound.
             foreach (GameObject bouncer in bouncerList1)
             {
-                int count = 0;
                 while (Vector3.Distance(spawnPos, bouncer.transform.position) < 0.4f)
                 {
                     spawnPos = new Vector3(UnityEngine.Random.Range(spawnArea.bounds.min.x, spawnArea.bounds.max.x),
@@ -394,13 +393,10 @@ public class Gameplay : MonoBehaviour
                                     UnityEngine.Random.Range(spawnAreaEasy.bounds.min.y, spawnAreaEasy.bounds.max.y),
                                     0f);
                     }
-
-                    count++;
                 }
             }
             foreach (GameObject bouncer in bouncerList2)
             {
-                int count = 0;
                 while (Vector3.Distance(spawnPos, bouncer.transform.position) < 0.4f)
                 {
                     spawnPos = new Vector3(UnityEngine.Random.Range(spawnArea.bounds.min.x, spawnArea.bounds.max.x),
@@ -412,8 +408,6 @@ public class Gameplay : MonoBehaviour
                                     UnityEngine.Random.Range(spawnAreaEasy.bounds.min.y, spawnAreaEasy.bounds.max.y),
                                     0f);
                     }
-
-                    count++;
                 }
             }
 
@@ -421,7 +415,6 @@ public class Gameplay : MonoBehaviour
             // avoided as well.
             foreach (GameObject ob in GameObject.FindGameObjectsWithTag("Obstacle"))
             {
-                int count = 0;
                 while (Vector3.Distance(spawnPos, ob.transform.position) < 0.4f)
                 {
                     spawnPos = new Vector3(UnityEngine.Random.Range(spawnArea.bounds.min.x, spawnArea.bounds.max.x),
@@ -433,8 +426,6 @@ public class Gameplay : MonoBehaviour
                                     UnityEngine.Random.Range(spawnAreaEasy.bounds.min.y, spawnAreaEasy.bounds.max.y),
                                     0f);
                     }
-
-                    count++;
                 }
             }
 
@@ -540,7 +531,7 @@ public class Gameplay : MonoBehaviour
             Vector3 pos = new Vector3(UnityEngine.Random.Range(spawnArea.bounds.min.x, spawnArea.bounds.max.x),
                                     UnityEngine.Random.Range(spawnArea.bounds.min.y, spawnArea.bounds.max.y),
                                     0f);
-            GameObject cherry = Instantiate(cherryPrefab, pos, Quaternion.identity);
+            Instantiate(cherryPrefab, pos, Quaternion.identity);
             yield return new WaitForSeconds(0.05f);
         }
         ballCount = 1;
@@ -928,7 +919,7 @@ public class Gameplay : MonoBehaviour
                         Vector3 pos = new Vector3(UnityEngine.Random.Range(spawnArea.bounds.min.x, spawnArea.bounds.max.x),
                                              UnityEngine.Random.Range(spawnArea.bounds.min.y, spawnArea.bounds.max.y),
                                              0f);
-                        GameObject cherry = Instantiate(cherryPrefab, pos, Quaternion.identity);
+                        Instantiate(cherryPrefab, pos, Quaternion.identity);
 
                     }
                 }
@@ -941,7 +932,7 @@ public class Gameplay : MonoBehaviour
                         Vector3 pos = new Vector3(UnityEngine.Random.Range(spawnArea.bounds.min.x, spawnArea.bounds.max.x),
                             UnityEngine.Random.Range(spawnArea.bounds.min.y, spawnArea.bounds.max.y),
                             0f);
-                        GameObject cherry = Instantiate(cherryPrefab, pos, Quaternion.identity);
+                        Instantiate(cherryPrefab, pos, Quaternion.identity);
 
                     }
                 }
