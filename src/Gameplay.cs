@@ -580,16 +580,16 @@ public class Gameplay : MonoBehaviour
         if (currLevel >= 5)
         {
             int bossBouncerSpawnId = -1;//maanging boss bouncers
-            bool spawnedBoss = false;
+            bool spawnedBouncer = false;
 
             if (bossLevel && !challengeLevel)
             {
                 bossBouncerSpawnId = UnityEngine.Random.Range(0, 2);
             }
 
-            if ((UnityEngine.Random.Range(0, 5) >= 4 && !spawnedBoss) || bossBouncerSpawnId == 0 && !spawnedBoss)
+            if ((UnityEngine.Random.Range(0, 5) >= 4 && !spawnedBouncer) || bossBouncerSpawnId == 0 && !spawnedBouncer)
             {
-                spawnedBoss = true;
+                spawnedBouncer = true;
                 int i = UnityEngine.Random.Range(0, bouncerList1.Count);
                 bouncerList1[i].SetActive(true);
                 // A Normal-type level keeps the plain bouncer active; boss types swap it for a
@@ -611,9 +611,9 @@ public class Gameplay : MonoBehaviour
                 }
 
             }
-            if ((UnityEngine.Random.Range(0, 5) >= 4 && !spawnedBoss) || bossBouncerSpawnId == 1 && !spawnedBoss)
+            if ((UnityEngine.Random.Range(0, 5) >= 4 && !spawnedBouncer) || bossBouncerSpawnId == 1 && !spawnedBouncer)
             {
-                spawnedBoss = true;
+                spawnedBouncer = true;
                 int i = UnityEngine.Random.Range(0, bouncerList2.Count);
                 bouncerList2[i].SetActive(true);
                 if (bossLevelType == BossLevelType.Normal)
