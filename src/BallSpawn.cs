@@ -347,9 +347,9 @@ public class BallSpawn : MonoBehaviour
                 power.GetComponent<PowerUps>().currLifeTime++;
             }
 
-            // Mirror pin life climbs by one per lost ball up to 2; -1 means inactive and is left
-            // alone.
-            if (Gameplay.instance.currMirrorPinLife < 2 && Gameplay.instance.currMirrorPinLife != -1)
+            // Mirror pin life climbs by one per lost ball up to maxMirrorPinLifetime; -1 means
+            // inactive and is left alone.
+            if (Gameplay.instance.currMirrorPinLife < Gameplay.instance.maxMirrorPinLifetime && Gameplay.instance.currMirrorPinLife != -1)
             {
                 Gameplay.instance.currMirrorPinLife++;
             }
